@@ -77,8 +77,8 @@ public static class ProceduralMeshes
         };
         float[] apex = { 0f, h, 0f };
 
-        // Each side face gets its own three vertices with a flat normal from the cross product ab
-        // x ac.
+        // Each side face gets its own three vertices with a flat normal from the cross product ac
+        // x ab: a, b, apex wind clockwise seen from outside, so ab x ac would point inward.
         for (int i = 0; i < 4; i++)
         {
             var a = basePts[i];
@@ -86,7 +86,7 @@ public static class ProceduralMeshes
             var c = apex;
             var ab = new[] { b[0]-a[0], b[1]-a[1], b[2]-a[2] };
             var ac = new[] { c[0]-a[0], c[1]-a[1], c[2]-a[2] };
-            float nx = ab[1]*ac[2]-ab[2]*ac[1], ny = ab[2]*ac[0]-ab[0]*ac[2], nz = ab[0]*ac[1]-ab[1]*ac[0];
+            float nx = ac[1]*ab[2]-ac[2]*ab[1], ny = ac[2]*ab[0]-ac[0]*ab[2], nz = ac[0]*ab[1]-ac[1]*ab[0];
             float len = MathF.Sqrt(nx*nx+ny*ny+nz*nz);
             // len is never zero for a positive size and height; a zero size or height makes the
             // triangle degenerate and the normal NaN.
