@@ -47,6 +47,11 @@ public class AudioPlayerTests
         Thread.Sleep(100);
         Assert.True(audio.IsPlaying);
         Assert.True(audio.ElapsedSeconds > paused + 0.05f);
+
+        // A seek while stopped runs the clock from the seek, not from the time played before it.
+        audio.Stop();
+        audio.SeekTo(1f);
+        Assert.Equal(1f, audio.ElapsedSeconds, 3);
     }
 
     [Fact]

@@ -12,7 +12,7 @@ public class MeshTests
     };
 
     [Theory, MemberData(nameof(Shapes))]
-    public void Shape_HasItsCountsAndUnitNormalsPointingOut(string shape, int vertexCount, int indexCount)
+    public void Shape_HasItsCountsAndUnitNormalsAndWindingPointingOut(string shape, int vertexCount, int indexCount)
     {
         var (vertices, indices) = shape switch
         {
@@ -41,6 +41,15 @@ public class MeshTests
             };
             Assert.True(n[0] * (p[0] - centre[0]) + n[1] * (p[1] - centre[1]) + n[2] * (p[2] - centre[2]) > 0f,
                         $"{shape} vertex {v} has a normal pointing in");
+        }
+        // Each triangle winds counter-clockwise seen from the side its normals face, as culling expects.
+        for (int t = 0; t < indices.Length; t += 3)
+        {
+            int a = (int)indices[t] * 6, b = (int)indices[t + 1] * 6, c = (int)indices[t + 2] * 6;
+            float ux = vertices[b] - vertices[a], uy = vertices[b + 1] - vertices[a + 1], uz = vertices[b + 2] - vertices[a + 2];
+            float vx = vertices[c] - vertices[a], vy = vertices[c + 1] - vertices[a + 1], vz = vertices[c + 2] - vertices[a + 2];
+            float facing = (uy * vz - uz * vy) * vertices[a + 3] + (uz * vx - ux * vz) * vertices[a + 4] + (ux * vy - uy * vx) * vertices[a + 5];
+            Assert.True(facing > 0f, $"{shape} triangle {t / 3} winds clockwise seen from outside");
         }
     }
 

@@ -24,6 +24,8 @@ public class AudioPlayer : IDisposable
 
     public void Load(string wavPath)
     {
+        _outputDevice?.Dispose();
+        _audioFile?.Dispose();
         _audioFile    = new AudioFileReader(wavPath);
         Duration      = (float)_audioFile.TotalTime.TotalSeconds;
         _outputDevice = new WaveOutEvent();
@@ -35,6 +37,8 @@ public class AudioPlayer : IDisposable
     {
         if (_audioFile == null) return;
         _seekOffset = seconds;
+        // The clock restarts from the seek, so time played before it isn't counted twice.
+        _stopwatch.Reset();
         // The byte offset is rounded down to a whole block so the reader never starts mid-sample
         // frame.
         long bytePos = (long)(seconds * _audioFile.WaveFormat.AverageBytesPerSecond);

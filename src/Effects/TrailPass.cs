@@ -19,7 +19,7 @@ uniform sampler2D uTexture;
 uniform float uDecay;
 out vec4 FragColor;
 void main() {
-    FragColor = texture(uTexture, vTexCoord) * uDecay;
+    FragColor = texture(uTexture, vTexCoord) * vec4(vec3(uDecay), 1.0);
 }";
 
     public TrailPass(string fullscreenVert, int width, int height)

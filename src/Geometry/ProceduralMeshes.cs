@@ -61,7 +61,7 @@ public static class ProceduralMeshes
             uint a = (uint)(i * (minorSegs + 1) + j);
             uint b = (uint)((i + 1) * (minorSegs + 1) + j);
             // Two triangles per quad; 32 x 16 x 6 = 3072 indices with the defaults.
-            idx.AddRange(new[] { a, b, a + 1, a + 1, b, b + 1 });
+            idx.AddRange(new[] { a, a + 1, b, a + 1, b + 1, b });
         }
         return (verts.ToArray(), idx.ToArray());
     }
@@ -77,16 +77,17 @@ public static class ProceduralMeshes
         };
         float[] apex = { 0f, h, 0f };
 
-        // Each side face gets its own three vertices with a flat normal from the cross product ac
-        // x ab: a, b, apex wind clockwise seen from outside, so ab x ac would point inward.
+        // Each side face gets its own three vertices with a flat normal from the cross product ab
+        // x ac; b comes before a around the base so that a, b, apex wind counter-clockwise seen
+        // from outside.
         for (int i = 0; i < 4; i++)
         {
-            var a = basePts[i];
-            var b = basePts[(i + 1) % 4];
+            var a = basePts[(i + 1) % 4];
+            var b = basePts[i];
             var c = apex;
             var ab = new[] { b[0]-a[0], b[1]-a[1], b[2]-a[2] };
             var ac = new[] { c[0]-a[0], c[1]-a[1], c[2]-a[2] };
-            float nx = ac[1]*ab[2]-ac[2]*ab[1], ny = ac[2]*ab[0]-ac[0]*ab[2], nz = ac[0]*ab[1]-ac[1]*ab[0];
+            float nx = ab[1]*ac[2]-ab[2]*ac[1], ny = ab[2]*ac[0]-ab[0]*ac[2], nz = ab[0]*ac[1]-ab[1]*ac[0];
             float len = MathF.Sqrt(nx*nx+ny*ny+nz*nz);
             // len is never zero for a positive size and height; a zero size or height makes the
             // triangle degenerate and the normal NaN.
@@ -104,7 +105,7 @@ public static class ProceduralMeshes
         uint base0 = (uint)verts.Count / 6;
         foreach (var p in basePts)
             verts.AddRange(new[] { p[0],p[1],p[2], 0f,-1f,0f });
-        idx.AddRange(new[] { base0,base0+2,base0+1, base0,base0+3,base0+2 });
+        idx.AddRange(new[] { base0,base0+1,base0+2, base0,base0+2,base0+3 });
 
         return (verts.ToArray(), idx.ToArray());
     }
