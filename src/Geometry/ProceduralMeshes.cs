@@ -69,13 +69,12 @@ public static class ProceduralMeshes
     public static (float[] vertices, uint[] indices) CreatePyramid(float size = 1f, float height = 1.2f)
     {
         float s = size * 0.5f;
-        float h = height;
         var verts = new System.Collections.Generic.List<float>();
         var idx = new System.Collections.Generic.List<uint>();
         float[][] basePts = {
             new[]{-s, 0f, -s}, new[]{s, 0f, -s}, new[]{s, 0f, s}, new[]{-s, 0f, s}
         };
-        float[] apex = { 0f, h, 0f };
+        float[] apex = { 0f, height, 0f };
 
         // Each side face gets its own three vertices with a flat normal from the cross product ab
         // x ac; b comes before a around the base so that a, b, apex wind counter-clockwise seen
