@@ -256,9 +256,9 @@ public static class ProceduralMeshes
         var a = positions[i1]; var b = positions[i2];
         // The raw midpoint lies inside the sphere and is pushed back out to the radius.
         var mid = Norm(new[]{ (a[0]+b[0])*0.5f, (a[1]+b[1])*0.5f, (a[2]+b[2])*0.5f }, radius);
-        int idx2 = positions.Count;
+        int midIndex = positions.Count;
         positions.Add(mid);
-        cache[key] = idx2;
-        return idx2;
+        cache[key] = midIndex;
+        return midIndex;
     }
 }
